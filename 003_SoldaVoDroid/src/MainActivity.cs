@@ -15,7 +15,6 @@ using JSignalRCommon.Helpers;
 using JSignalRCommon.Models.Enums;
 
 using SoldaVo.Configuration;
-using SoldaVo.Droid.DataBinding;
 using SoldaVo.Localization;
 using SoldaVo.Models;
 using SoldaVo.Services;
@@ -34,7 +33,6 @@ using Android.Content.Res;
 using System.IO;
 using System.Xml;
 using StatusData = Symbol.XamarinEMDK.Barcode.StatusData;
-using Android.Graphics.Drawables;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Essentials;
@@ -517,7 +515,7 @@ namespace SoldaVo.Droid
             {
                 StatusEnum status;
                 status = LocalDbOnlineUpdater.SetApiRoot(Parametry.ApiRootFullPath);
-                if (status == StatusEnum.WrongApiServerAdressFormat)
+                if (status == StatusEnum.UriMustStartWithHttp)
                 {
                     showMessage("WrongApiServerAdressFormat", ToastLength.Short);
                     return;
@@ -536,7 +534,7 @@ namespace SoldaVo.Droid
                 {
                     StatusEnum resultp = await LocalDbOnlineUpdater.UpdateStockItemsAsync();
 
-                    if (resultp != StatusEnum.OK)
+                    if (resultp != StatusEnum.Success)
                     {
                         showMessageV2(string.Format("UpdateStockItemsAsync {0}", resultp), ToastLength.Short);
                         return;
@@ -558,7 +556,7 @@ namespace SoldaVo.Droid
             {
                 StatusEnum status;
                 status = LocalDbOnlineUpdater.SetApiRoot(Parametry.ApiRootFullPath);
-                if (status == StatusEnum.WrongApiServerAdressFormat)
+                if (status == StatusEnum.UriMustStartWithHttp)
                 {
                     showMessage("WrongApiServerAdressFormat", ToastLength.Short);
                     return;
@@ -577,7 +575,7 @@ namespace SoldaVo.Droid
                 {
                     StatusEnum resultp = await LocalDbOnlineUpdater.UpdateStockItemsAsyncV2();
 
-                    if (resultp != StatusEnum.OK)
+                    if (resultp != StatusEnum.Success)
                     {
                         showMessageV2(string.Format("UpdateStockItemsAsync {0}", resultp), ToastLength.Short);
                         return;
@@ -599,7 +597,7 @@ namespace SoldaVo.Droid
             {
                 StatusEnum status;
                 status = LocalDbOnlineUpdater.SetApiRoot(Parametry.ApiRootFullPath);
-                if (status == StatusEnum.WrongApiServerAdressFormat)
+                if (status == StatusEnum.UriMustStartWithHttp)
                 {
                     showMessage("WrongApiServerAdressFormat", ToastLength.Short);
                     return;
@@ -612,7 +610,7 @@ namespace SoldaVo.Droid
                 {
                     StatusEnum resultp = await LocalDbOnlineUpdater.UpdateSettingsAsync(enableProductInfoUpdate);
 
-                    if (resultp != StatusEnum.OK)
+                    if (resultp != StatusEnum.Success)
                     {
                         showMessageV2(string.Format("UpdateSettings {0}", resultp), ToastLength.Short);
                         return;

@@ -10,6 +10,7 @@ namespace SoldaVo.Models
   {
     /* System */
     public static string par_JSignalRUrl = "http://192.168.1.143:5000";
+    public static string par_ZenveTraApiRUrl = "http://192.168.1.148:5000/";
 
     public static bool par_CameraButton = true;
     public static bool par_ButtonForRemoveAtBottom = true;

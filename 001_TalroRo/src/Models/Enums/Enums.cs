@@ -97,6 +97,9 @@ namespace TalroRo.Models.Enums
         SQLiteDbOperationException = 701,
         SQLiteDbOperationFailed = 702,
         SQliteDocumentAlreadyExists = 703,
+        DbSettingsReplaceError = 704,
+        DbHeaderDocumentInsertError = 705,
+        DbPositionInsertError = 706,
 
         /// <summary>
         /// Adding a record that breaches table unique constraint in table definition.

@@ -932,7 +932,7 @@ namespace SoldaVo.Services.LocalDB
                 }
             }
 
-            return StatusEnum.StatusOk;
+            return StatusEnum.Success;
         }
 
         /// <summary>
@@ -991,10 +991,10 @@ namespace SoldaVo.Services.LocalDB
                     // When a position fails, the transaction is not marked successful, so the
                     // header and the positions already inserted are rolled back, and the document
                     // gets no entry in the result.
-                    if (positionsStatus == StatusEnum.StatusOk)
+                    if (positionsStatus == StatusEnum.Success)
                     {
                         WritableDatabase.SetTransactionSuccessful();
-                        retDictionary.Add(document.Name, StatusEnum.StatusOk);
+                        retDictionary.Add(document.Name, StatusEnum.Success);
                     }
                 }
                 finally
@@ -1058,7 +1058,7 @@ namespace SoldaVo.Services.LocalDB
                     return StatusEnum.DbPositionInsertError;
             }
 
-            return StatusEnum.StatusOk;
+            return StatusEnum.Success;
         }
 
         /// <summary>
