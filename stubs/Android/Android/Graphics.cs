@@ -65,11 +65,3 @@ namespace Android.Graphics
         }
     }
 }
-
-namespace Android.Graphics.Drawables
-{
-    // The namespace MainActivity imports; it draws nothing itself.
-    public abstract class Drawable : Java.Lang.Object
-    {
-    }
-}

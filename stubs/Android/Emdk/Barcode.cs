@@ -104,18 +104,17 @@ namespace Symbol.XamarinEMDK.Barcode
 
         void OnStatus(StatusData.ScannerStates state) => Status?.Invoke(this, new StatusEventArgs(new StatusData(state)));
 
-        /// <summary>The host scans: one code per line. Whether any enabled scanner took it.</summary>
+        /// <summary>The host scans one barcode (a 2D code may carry several lines). Whether any enabled scanner took it.</summary>
         public static bool HostScan(string data)
         {
-            var codes = (data ?? "").Split('\n').Select(c => c.TrimEnd('\r')).Where(c => c.Length > 0).ToList();
             List<Scanner> enabled;
             lock (connected)
                 enabled = connected.Where(s => s.IsEnabled).ToList();
-            if (codes.Count == 0 || enabled.Count == 0)
+            if (string.IsNullOrEmpty(data) || enabled.Count == 0)
                 return false;
             foreach (var scanner in enabled)
             {
-                var scanned = new ScanDataCollection(ScannerResults.Success, codes.Select(c => new ScanDataCollection.ScanData(c)).ToList());
+                var scanned = new ScanDataCollection(ScannerResults.Success, new List<ScanDataCollection.ScanData> { new ScanDataCollection.ScanData(data) });
                 scanner.Data?.Invoke(scanner, new DataEventArgs(scanned));
                 scanner.OnStatus(StatusData.ScannerStates.Idle);
             }

@@ -144,6 +144,9 @@ namespace Xamarin.Forms.Platform.Android
                 case ImageButton imageButton:
                     text.AppendLine($"  [button {name}]");
                     return;
+                case Image image:
+                    text.AppendLine($"  [image {name}] {(image.Source as FileImageSource)?.File ?? image.Source?.GetType().Name}");
+                    return;
                 case Entry entry:
                     text.AppendLine($"  [entry {name}] {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}");
                     return;
@@ -172,19 +175,17 @@ namespace Xamarin.Forms.Platform.Android
             return Enumerable.Empty<string>();
         }
 
-        static string OneLine(string text) => text.Replace("\r\n", " / ").Replace("\n", " / ");
+        static string OneLine(string text) => text.Trim().Replace("\r\n", " / ").Replace("\n", " / ");
 
         static bool TapOnLoop(string name)
         {
             var page = CurrentPage;
             if (page == null)
                 return false;
-            if (int.TryParse(name, out var row))
+            var list = Descendants(page).OfType<ListView>().FirstOrDefault(Visible);
+            var cells = list == null ? null : ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            if (cells != null && int.TryParse(name, out var row) && row >= 1 && row <= cells.Count)
             {
-                var list = Descendants(page).OfType<ListView>().FirstOrDefault(Visible);
-                var cells = list == null ? null : ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-                if (cells == null || row < 1 || row > cells.Count)
-                    return false;
                 list.NotifyRowTapped(row - 1, cells[row - 1]);
                 return true;
             }
