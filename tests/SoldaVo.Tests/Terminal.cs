@@ -60,7 +60,11 @@ namespace SoldaVo.Tests
             // The products and settings come from the API, as the operator's first command brings them.
             Command("GetProducts");
             Until(() => Toast.HostShown.Any(t => t.StartsWith("UpdateSettings")), 30000);
+            StartOutput = Output.ToString();
         }
+
+        /// <summary>What the terminal printed while it started.</summary>
+        public readonly string StartOutput;
 
         public string ServerOutput { get { lock (serverOutput) return serverOutput.ToString(); } }
 

@@ -67,13 +67,14 @@ namespace Xamarin.Forms.Platform.Android
             return tapped;
         }
 
-        /// <summary>Types text into a visible Entry of the current page (by x:Name or ClassId), key by key.</summary>
+        /// <summary>Types text, key by key, into an Entry of the current page (by x:Name or ClassId): the keyboard
+        /// types into the focused entry, which may be a hidden one the page focuses (InCradlePage's PIN).</summary>
         public static bool Type(string name, string text)
         {
             var typed = false;
             Run(() =>
             {
-                if (Find(CurrentPage, name) is Entry entry && entry.IsEnabled)
+                if (Descendants(CurrentPage).OfType<Entry>().FirstOrDefault(e => e.StyleId == name || e.ClassId == name) is Entry entry && entry.IsEnabled)
                 {
                     entry.Text = "";
                     foreach (var key in text)
@@ -142,7 +143,7 @@ namespace Xamarin.Forms.Platform.Android
                     text.AppendLine($"  [button {name}] {button.Text}{(button.IsEnabled ? "" : " (disabled)")}");
                     return;
                 case ImageButton imageButton:
-                    text.AppendLine($"  [button {name}]");
+                    text.AppendLine($"  [button {name ?? (imageButton.Source as FileImageSource)?.File}]");
                     return;
                 case Image image:
                     text.AppendLine($"  [image {name}] {(image.Source as FileImageSource)?.File ?? image.Source?.GetType().Name}");
@@ -222,7 +223,9 @@ namespace Xamarin.Forms.Platform.Android
             var toolbarItem = page.ToolbarItems.FirstOrDefault(t => t.StyleId == name);
             if (toolbarItem != null)
                 return toolbarItem;
-            return Descendants(page).FirstOrDefault(e => (e.StyleId == name || e.ClassId == name) && (!(e is VisualElement v) || Visible(v)));
+            // An unnamed ImageButton goes by its picture's file name.
+            return Descendants(page).FirstOrDefault(e => (e.StyleId == name || e.ClassId == name || (e is ImageButton b && b.StyleId == null && (b.Source as FileImageSource)?.File == name))
+                && (!(e is VisualElement v) || Visible(v)));
         }
 
         static IEnumerable<Element> Descendants(Element element)

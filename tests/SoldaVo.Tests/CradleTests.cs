@@ -1,0 +1,167 @@
+using System;
+using System.Linq;
+using SoldaVo.Models;
+using SoldaVo.Services;
+using SoldaVo.Views;
+using Symbol.XamarinEMDK.Barcode;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace SoldaVo.Tests
+{
+    /// <summary>The terminal's cradle, the PIN, the admin mode and the pages behind the menu.</summary>
+    [Collection("terminal")]
+    public class CradleTests
+    {
+        readonly Terminal terminal;
+
+        public CradleTests(Terminal terminal)
+        {
+            this.terminal = terminal;
+            terminal.Cart();
+        }
+
+        static void Power(BatteryPowerSource source) => Host.Run(() => Battery.HostSetPower(source));
+
+        static System.Collections.Generic.IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
+
+        static Page[] Stack => Shell.Current.Navigation.NavigationStack.Skip(1).ToArray();
+
+        [Fact]
+        public void TheTerminalStartsInItsCradleOnline()
+        {
+            Assert.Contains("[cradle] enabled", terminal.StartOutput);
+            Assert.Contains("[toast] OnOpened Cradle supported", terminal.StartOutput);
+            Assert.Equal(Android.Provider.Settings.Secure.HostAndroidId, DeviceStatusService.DeviceId);
+            Assert.Contains("entered", terminal.ServerOutput);
+        }
+
+        [Fact]
+        public void PuttingTheTerminalInItsCradleLocksTheCartOnce()
+        {
+            ConfigMB.SystemAPI_Customer_Phone = "600100200";
+            Power(BatteryPowerSource.AC);
+            Power(BatteryPowerSource.Usb);
+            Assert.True(Terminal.Until(() => Host.CurrentPage is InCradlePage));
+            Assert.Single(Stack.OfType<InCradlePage>());
+            Assert.True(PageExistsService.IsPageExists("InCradlePage"));
+            Assert.Null(ConfigMB.SystemAPI_Customer_Phone);
+        }
+
+        [Fact]
+        public void ThePinUnlocksTheCradleAndTheAdminPinGivesAdminMode()
+        {
+            Power(BatteryPowerSource.AC);
+            Assert.True(Terminal.Until(() => Host.CurrentPage is InCradlePage));
+
+            Assert.True(Host.Type("unlockpinEntry", "1111"));
+            Assert.False(string.IsNullOrEmpty(Host.CurrentPage.FindByName<Label>("unlockpinEntryMessage").Text));
+            Assert.IsType<InCradlePage>(Host.CurrentPage);
+
+            ConfigMB.UnCradlePinUser = "4321";
+            Assert.True(Host.Type("unlockpinEntry", "4321"));
+            Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
+            Assert.Contains("[cradle] unlock", terminal.Output.ToString());
+            Assert.Equal("????", ConfigMB.UnCradlePinUser);
+            Assert.False(ConfigMB.IsAdminMode);
+
+            Power(BatteryPowerSource.Battery);
+            Power(BatteryPowerSource.AC);
+            Assert.True(Terminal.Until(() => Host.CurrentPage is InCradlePage));
+            Assert.True(Host.Type("unlockpinEntry", ConfigMB.UnCradlePinAdmin));
+            Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
+            Assert.True(ConfigMB.IsAdminMode);
+        }
+
+        [Fact]
+        public void SevenTapsOnTheServiceButtonReleaseTheTerminal()
+        {
+            Power(BatteryPowerSource.AC);
+            Assert.True(Terminal.Until(() => Host.CurrentPage is InCradlePage));
+            ConfigMB.UnCradleStart = null;
+            var opened = false;
+            EventHandler<ShellNavigatedEventArgs> navigated = (s, e) => opened |= e.Current.Location.ToString().EndsWith("/UnCradlePage");
+            Shell.Current.Navigated += navigated;
+            // Seven quick taps: the status tick every 10 s starts the count again.
+            var service = Descendants(Host.CurrentPage).OfType<ImageButton>().Single();
+            Host.Run(() =>
+            {
+                for (var tap = 0; tap < 7; tap++)
+                    ((IButtonController)service).SendClicked();
+            });
+
+            Shell.Current.Navigated -= navigated;
+
+            // The page's own PopAsync, not awaited, races the route and may leave the cart on top.
+            Assert.True(opened);
+            Assert.True(ConfigMB.IsAdminMode);
+            Assert.NotNull(ConfigMB.UnCradleStart);
+            Assert.Contains("[cradle] unlock", terminal.Output.ToString());
+        }
+
+        [Fact]
+        public void TheAdminCodeOpensTheAboutPageAndTheAdminMenu()
+        {
+            Host.Run(() => Scanner.HostScan(ConfigMB.BarcodeAdminCode));
+            Assert.True(Terminal.Until(() => Host.CurrentPage is AboutJSPage));
+            Assert.True(ConfigMB.IsAdminMode);
+            Assert.True(Host.CurrentPage.FindByName<Button>("btnRestartDevice").IsVisible);
+
+            Assert.True(Host.Tap("btnRestartDevice"));
+            Assert.Contains("ResetAction", terminal.Output.ToString());
+
+            Host.Run(() => Shell.Current.GoToAsync(".."));
+            Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
+            Assert.Contains("Parametry", Host.Show());
+        }
+
+        [Fact]
+        public void TheAboutPageIsOpenToEveryCustomer()
+        {
+            Assert.True(Host.Tap("Informacje o aplikacji"));
+            Assert.True(Terminal.Until(() => Host.CurrentPage is AboutJSPage));
+            Assert.False(Host.CurrentPage.FindByName<Button>("btnRestartDevice").IsVisible);
+            Assert.False(Scanner.HostScan("5900001000038"));
+        }
+
+        [Fact]
+        public void AdminEntriesRefuseACustomer()
+        {
+            ConfigMB.IsAdminMode = true;
+            Host.Run(() => Shell.Current.GoToAsync("AboutJSPage"));
+            Host.Run(() => Shell.Current.GoToAsync(".."));
+            ConfigMB.IsAdminMode = false;
+            Assert.True(Host.Tap("Parametry"));
+            Assert.True(Terminal.Until(() => Host.Dialog != null));
+            Assert.Contains("Administrat", Host.Dialog);
+            Host.Answer("ok");
+            Assert.IsType<DocPositionsPage>(Host.CurrentPage);
+        }
+
+        [Fact]
+        public void TheSettingsPageSavesWhatTheAdminChanges()
+        {
+            ConfigMB.IsAdminMode = true;
+            Host.Run(() => Shell.Current.GoToAsync("AboutJSPage"));
+            Host.Run(() => Shell.Current.GoToAsync(".."));
+            Assert.True(Host.Tap("Parametry"));
+            Assert.True(Terminal.Until(() => Host.CurrentPage is SettingsPage));
+            try
+            {
+                Assert.True(Host.Tap("par_ShowQtyInCart"));
+                Assert.False(Parameters.par_ShowQtyInCart);
+                Parameters.par_ShowQtyInCart = true;
+                new AppSettings();
+                Assert.False(Parameters.par_ShowQtyInCart);
+            }
+            finally
+            {
+                Parameters.par_ShowQtyInCart = true;
+                new AppSettings().ParametersChangesSave();
+            }
+        }
+    }
+}
