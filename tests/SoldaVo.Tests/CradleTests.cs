@@ -115,7 +115,7 @@ namespace SoldaVo.Tests
 
             Host.Run(() => Shell.Current.GoToAsync(".."));
             Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
-            Assert.Contains("Parametry", Host.Show());
+            Assert.True(Terminal.Until(() => Host.Show().Contains("Parametry")), Host.Show());
         }
 
         [Fact]

@@ -9,7 +9,7 @@ namespace JWeightBarcode
     /// digit of the product code, W a digit of the weight (the last three W digits are the
     /// decimals: 00735 = 0.735 kg) and C the check digit. The first layout the code fits is used;
     /// the code must also carry a right EAN-13 check digit. ReturnCode is the code's fixed and P
-    /// digits in order: 2812345007352 by "28PPPPPWWWWWC" gives product 2812345 and 0.735.
+    /// digits in order: 2812345007358 by "28PPPPPWWWWWC" gives product 2812345 and 0.735.
     /// </summary>
     public class CodeDecoder
     {
