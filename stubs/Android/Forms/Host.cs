@@ -12,7 +12,7 @@ namespace Xamarin.Forms.Platform.Android
 {
     public static class Host
     {
-        const int QuietMs = 500;
+        const int QuietMs = 200;
         const int MaxMs = 15000;
 
         static Application _app;
