@@ -20,8 +20,6 @@ namespace Android.App
 
         public Window Window { get; } = new Window();
 
-        public bool IsFinishing { get; private set; }
-
         // What Android's ActivityThread does when it starts and ends the activity.
         public void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
 
@@ -33,8 +31,7 @@ namespace Android.App
 
         public virtual void OnAttachedToWindow() { }
 
-        // Android's default answer to the back key: the activity finishes.
-        public virtual void OnBackPressed() => IsFinishing = true;
+        public virtual void OnBackPressed() { }
 
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
     }

@@ -2,7 +2,6 @@
 // types), Android.Content.PM (manifest and permission enums) and Android.Content.Res.AssetManager,
 // which opens the app's assets from the Assets folder beside the running program.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Android.Content.Res;
 
@@ -21,17 +20,10 @@ namespace Android.Content
     {
     }
 
+    // Nothing here sends the app an intent with extras, so none is ever present.
     public class Intent : Java.Lang.Object
     {
-        readonly Dictionary<string, string> extras = new Dictionary<string, string>();
-
-        public Intent PutExtra(string name, string value)
-        {
-            extras[name] = value;
-            return this;
-        }
-
-        public string GetStringExtra(string name) => extras.TryGetValue(name, out var value) ? value : null;
+        public string GetStringExtra(string name) => null;
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
