@@ -60,6 +60,9 @@ while (true)
             if (done)
                 Host.Run(() => Battery.HostSetPower(source));
             break;
+        case "back":
+            Host.Run(activity.OnBackPressed);
+            break;
         case "answer":
             done = Host.Answer(argument);
             break;
@@ -70,7 +73,7 @@ while (true)
             Host.Run(activity.PerformDestroy);
             return;
         default:
-            Console.WriteLine("commands: scan CODE | picture CODE|cancel | tap NAME | type NAME TEXT | power ac|usb|battery | answer TEXT | show | quit");
+            Console.WriteLine("commands: scan CODE | picture CODE|cancel | tap NAME | type NAME TEXT | power ac|usb|battery | back | answer TEXT | show | quit");
             break;
     }
     if (!done)

@@ -18,10 +18,15 @@ namespace SoldaVo.Tests
         // (Gramatura 6), bread, and cheese sold by weight under shelf code 2812345.
         const string Water = "5900001000014", Yoghurt = "5900001000021", Bread = "5900001000038", Cheese735g = "2812345007358";
 
+        readonly Terminal terminal;
+
         public CartTests(Terminal terminal)
         {
+            this.terminal = terminal;
             terminal.Cart();
         }
+
+        void Back() => Host.Run(terminal.Activity.OnBackPressed);
 
         static List<DocPosition> Rows => App.Database.GetDocPositionsAsync().Result;
 
@@ -122,6 +127,27 @@ namespace SoldaVo.Tests
         }
 
         [Fact]
+        public void TheBackKeyOnTheRemovePageEndsRemoveMode()
+        {
+            Scan(Bread, 1);
+            var cameraButton = Parameters.par_CameraButton;
+            Parameters.par_CameraButton = false;
+            try
+            {
+                Assert.True(Host.Tap("btnModeRemove"));
+                Assert.True(Terminal.Until(() => Host.CurrentPage is ScanRemovePage));
+                Back();
+                Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
+                Host.Run(() => Scanner.HostScan(Bread));
+                Assert.True(Terminal.Until(() => Rows.Count == 2), Host.Show());
+            }
+            finally
+            {
+                Parameters.par_CameraButton = cameraButton;
+            }
+        }
+
+        [Fact]
         public void RemoveLastTakesTheNewestLine()
         {
             Scan(Bread, 1);
@@ -175,6 +201,10 @@ namespace SoldaVo.Tests
                 Assert.Equal(new[] { "1 / 2", "2 / 2" }, buttons.Select(b => b.Text));
                 Assert.IsType<StreamImageSource>(page.FindByName<Image>("ScreenImage").Source);
                 Assert.False(Scanner.HostScan(Bread));
+
+                Back();
+                Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
+                Assert.Equal(2, Rows.Count);
             }
             finally
             {

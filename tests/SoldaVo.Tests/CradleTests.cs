@@ -28,11 +28,15 @@ namespace SoldaVo.Tests
         static System.Collections.Generic.IEnumerable<Element> Descendants(Element element) =>
             ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
 
+        void Back() => Host.Run(terminal.Activity.OnBackPressed);
+
         static Page[] Stack => Shell.Current.Navigation.NavigationStack.Skip(1).ToArray();
 
         [Fact]
-        public void TheTerminalStartsInItsCradleOnline()
+        public void TheTerminalStartedWithoutItsHubLocksTheCradleAndConnectsOnTheNextTick()
         {
+            Assert.IsType<InCradlePage>(terminal.OfflinePage);
+            Assert.InRange(terminal.ConnectedAfter, TimeSpan.Zero, TimeSpan.FromSeconds(11));
             Assert.Contains("[cradle] enabled", terminal.StartOutput);
             Assert.Contains("[toast] OnOpened Cradle supported", terminal.StartOutput);
             Assert.Equal(Android.Provider.Settings.Secure.HostAndroidId, DeviceStatusService.DeviceId);
@@ -49,6 +53,17 @@ namespace SoldaVo.Tests
             Assert.Single(Stack.OfType<InCradlePage>());
             Assert.True(PageExistsService.IsPageExists("InCradlePage"));
             Assert.Null(ConfigMB.SystemAPI_Customer_Phone);
+        }
+
+        [Fact]
+        public void TheCartAndTheCradlePageRefuseTheBackKey()
+        {
+            Back();
+            Assert.IsType<DocPositionsPage>(Host.CurrentPage);
+            Power(BatteryPowerSource.AC);
+            Assert.True(Terminal.Until(() => Host.CurrentPage is InCradlePage));
+            Back();
+            Assert.IsType<InCradlePage>(Host.CurrentPage);
         }
 
         [Fact]
@@ -113,7 +128,7 @@ namespace SoldaVo.Tests
             Assert.True(Host.Tap("btnRestartDevice"));
             Assert.Contains("ResetAction", terminal.Output.ToString());
 
-            Host.Run(() => Shell.Current.GoToAsync(".."));
+            Back();
             Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
             Assert.True(Terminal.Until(() => Host.Show().Contains("Parametry")), Host.Show());
         }
@@ -132,7 +147,7 @@ namespace SoldaVo.Tests
         {
             ConfigMB.IsAdminMode = true;
             Host.Run(() => Shell.Current.GoToAsync("AboutJSPage"));
-            Host.Run(() => Shell.Current.GoToAsync(".."));
+            Back();
             ConfigMB.IsAdminMode = false;
             Assert.True(Host.Tap("Parametry"));
             Assert.True(Terminal.Until(() => Host.Dialog != null));
@@ -146,7 +161,7 @@ namespace SoldaVo.Tests
         {
             ConfigMB.IsAdminMode = true;
             Host.Run(() => Shell.Current.GoToAsync("AboutJSPage"));
-            Host.Run(() => Shell.Current.GoToAsync(".."));
+            Back();
             Assert.True(Host.Tap("Parametry"));
             Assert.True(Terminal.Until(() => Host.CurrentPage is SettingsPage));
             try

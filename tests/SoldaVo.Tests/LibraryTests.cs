@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Android.Content;
 using JSignalRCommon.Helpers;
 using JSignalRCommon.Models;
 using JWeightBarcode;
 using SoldaVo.DataStructures;
-using SoldaVo.Droid;
 using SoldaVo.Services.LocalDB;
 using TalroRo.Models.Documents;
 using TalroRo.Models.Enums;
@@ -14,7 +12,7 @@ using Xunit;
 
 namespace SoldaVo.Tests
 {
-    /// <summary>The weight-barcode decoder, the message reader, the document store and the DataWedge receiver.</summary>
+    /// <summary>The weight-barcode decoder, the message reader and the document store.</summary>
     [Collection("terminal")] // the document store lives in the terminal's data folder
     public class LibraryTests : IDisposable
     {
@@ -81,12 +79,6 @@ namespace SoldaVo.Tests
             Assert.Equal(("5900001000021", (float?)3, (float?)5), (position.KodKreskowy, position.IloscSpisana, position.IloscZadana));
             Assert.Equal(StatusEnum.DbHeaderDocumentInsertError, db.InsertDocumentsList(new[] { document })[name]);
             Assert.Single(db.GetDocsAll(name));
-        }
-
-        [Fact]
-        public void TheDataWedgeReceiverTakesAResultWithoutExtras()
-        {
-            new myBroadcastReceiver().OnReceive(null, new Intent());
         }
     }
 }

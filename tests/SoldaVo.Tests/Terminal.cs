@@ -19,9 +19,9 @@ using Xunit;
 namespace SoldaVo.Tests
 {
     /// <summary>
-    /// One terminal for the whole run, as the host example starts it: the stand-in servers on a free
-    /// loopback port, a data folder with an app_cfg pointing there, and MainActivity created as
-    /// Android does. Xamarin.Forms keeps its state in statics, so there is one app per process.
+    /// One terminal for the whole run, as the host example starts it: a data folder with an app_cfg
+    /// pointing at a free loopback port, MainActivity created as Android does, and then the stand-in
+    /// servers on that port. Xamarin.Forms keeps its state in statics, so there is one app per process.
     /// </summary>
     public sealed class Terminal : IDisposable
     {
@@ -38,6 +38,19 @@ namespace SoldaVo.Tests
             listener.Start();
             ServerUrl = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
             listener.Stop();
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
+            AppSettings.ConfigFile = Path.Combine(DataFolder, "app_cfg");
+            File.WriteAllText(AppSettings.ConfigFile, "{\"DynamicParameters\":[" +
+                $"{{\"Name\":\"par_JSignalRUrl\",\"Value\":\"{ServerUrl}/hub\"}}," +
+                $"{{\"Name\":\"par_ZenveTraApiRUrl\",\"Value\":\"{ServerUrl}/api/\"}}]}}");
+            Console.SetOut(Output);
+
+            // The terminal starts before its hub is up, so the run begins offline and reconnects.
+            Activity = new MainActivity();
+            Host.Run(() => Activity.PerformCreate(null));
+            Until(() => Host.CurrentPage is Views.InCradlePage, 5000);
+            OfflinePage = Host.CurrentPage;
+
             var serverDll = AppContext.BaseDirectory.Replace(Path.Combine("tests", "SoldaVo.Tests"), Path.Combine("stubs", "Servers"));
             server = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(serverDll, "Servers.dll")}\" --urls {ServerUrl}")
             {
@@ -46,22 +59,18 @@ namespace SoldaVo.Tests
             server.OutputDataReceived += (s, e) => { lock (serverOutput) serverOutput.WriteLine(e.Data); };
             server.BeginOutputReadLine();
             Until(() => ServerOutput.Contains("listening"), 30000);
-
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
-            AppSettings.ConfigFile = Path.Combine(DataFolder, "app_cfg");
-            File.WriteAllText(AppSettings.ConfigFile, "{\"DynamicParameters\":[" +
-                $"{{\"Name\":\"par_JSignalRUrl\",\"Value\":\"{ServerUrl}/hub\"}}," +
-                $"{{\"Name\":\"par_ZenveTraApiRUrl\",\"Value\":\"{ServerUrl}/api/\"}}]}}");
-            Console.SetOut(Output);
-
-            Activity = new MainActivity();
-            Host.Run(() => Activity.PerformCreate(null));
+            var watch = Stopwatch.StartNew();
             Until(() => ServerOutput.Contains("entered"), 15000);
+            ConnectedAfter = watch.Elapsed;
             // The products and settings come from the API, as the operator's first command brings them.
             Command("GetProducts");
             Until(() => Toast.HostShown.Any(t => t.StartsWith("UpdateSettings")), 30000);
             StartOutput = Output.ToString();
         }
+
+        /// <summary>The page shown while the hub was down, and how long after the hub came up the terminal connected.</summary>
+        public readonly Page OfflinePage;
+        public readonly TimeSpan ConnectedAfter;
 
         /// <summary>What the terminal printed while it started.</summary>
         public readonly string StartOutput;

@@ -20,8 +20,12 @@ namespace Android.App
 
         public Window Window { get; } = new Window();
 
-        // What Android's ActivityThread does when it starts and ends the activity.
-        public void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
+        // What Android does when it starts the activity (its window attached after it is created) and ends it.
+        public void PerformCreate(Bundle savedInstanceState)
+        {
+            OnCreate(savedInstanceState);
+            OnAttachedToWindow();
+        }
 
         public void PerformDestroy() => OnDestroy();
 

@@ -36,9 +36,20 @@ namespace SoldaVo.Services.OnLine
                 OnEnteredOrExited?.Invoke(this, new MessageEventArgs() { Message = message }));
         }
 
+        /// <summary>
+        /// A hub that can't be reached leaves the connection disconnected; the caller's timer
+        /// starts anyway and retries on its tick.
+        /// </summary>
         public async Task ConnectAsync()
         {
-            await hubConnection.StartAsync();
+            try
+            {
+                await hubConnection.StartAsync();
+            }
+            catch (Exception exc)
+            {
+                Console.WriteLine("SignalRServices: not connected: " + exc.Message);
+            }
         }
 
         public async Task SendMessageDeviceStatusAsync()
