@@ -26,8 +26,6 @@ namespace SoldaVo.Tests
             terminal.Cart();
         }
 
-        void Back() => Host.Run(terminal.Activity.OnBackPressed);
-
         static List<DocPosition> Rows => App.Database.GetDocPositionsAsync().Result;
 
         static string Label(string name) => Host.CurrentPage.FindByName<Label>(name).Text;
@@ -136,7 +134,7 @@ namespace SoldaVo.Tests
             {
                 Assert.True(Host.Tap("btnModeRemove"));
                 Assert.True(Terminal.Until(() => Host.CurrentPage is ScanRemovePage));
-                Back();
+                terminal.Back();
                 Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
                 Host.Run(() => Scanner.HostScan(Bread));
                 Assert.True(Terminal.Until(() => Rows.Count == 2), Host.Show());
@@ -202,7 +200,7 @@ namespace SoldaVo.Tests
                 Assert.IsType<StreamImageSource>(page.FindByName<Image>("ScreenImage").Source);
                 Assert.False(Scanner.HostScan(Bread));
 
-                Back();
+                terminal.Back();
                 Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
                 Assert.Equal(2, Rows.Count);
             }

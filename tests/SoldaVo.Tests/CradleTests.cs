@@ -28,8 +28,6 @@ namespace SoldaVo.Tests
         static System.Collections.Generic.IEnumerable<Element> Descendants(Element element) =>
             ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
 
-        void Back() => Host.Run(terminal.Activity.OnBackPressed);
-
         static Page[] Stack => Shell.Current.Navigation.NavigationStack.Skip(1).ToArray();
 
         [Fact]
@@ -58,11 +56,11 @@ namespace SoldaVo.Tests
         [Fact]
         public void TheCartAndTheCradlePageRefuseTheBackKey()
         {
-            Back();
+            terminal.Back();
             Assert.IsType<DocPositionsPage>(Host.CurrentPage);
             Power(BatteryPowerSource.AC);
             Assert.True(Terminal.Until(() => Host.CurrentPage is InCradlePage));
-            Back();
+            terminal.Back();
             Assert.IsType<InCradlePage>(Host.CurrentPage);
         }
 
@@ -128,7 +126,7 @@ namespace SoldaVo.Tests
             Assert.True(Host.Tap("btnRestartDevice"));
             Assert.Contains("ResetAction", terminal.Output.ToString());
 
-            Back();
+            terminal.Back();
             Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
             Assert.True(Terminal.Until(() => Host.Show().Contains("Parametry")), Host.Show());
         }
@@ -147,7 +145,7 @@ namespace SoldaVo.Tests
         {
             ConfigMB.IsAdminMode = true;
             Host.Run(() => Shell.Current.GoToAsync("AboutJSPage"));
-            Back();
+            terminal.Back();
             ConfigMB.IsAdminMode = false;
             Assert.True(Host.Tap("Parametry"));
             Assert.True(Terminal.Until(() => Host.Dialog != null));
@@ -161,7 +159,7 @@ namespace SoldaVo.Tests
         {
             ConfigMB.IsAdminMode = true;
             Host.Run(() => Shell.Current.GoToAsync("AboutJSPage"));
-            Back();
+            terminal.Back();
             Assert.True(Host.Tap("Parametry"));
             Assert.True(Terminal.Until(() => Host.CurrentPage is SettingsPage));
             try

@@ -84,6 +84,9 @@ namespace SoldaVo.Tests
                 client.PostAsync(ServerUrl + "/send", new StringContent(message)).Wait();
         }
 
+        /// <summary>The device's back key.</summary>
+        public void Back() => Host.Run(Activity.OnBackPressed);
+
         /// <summary>Pumps the main loop until the condition holds or the time is up.</summary>
         public static bool Until(Func<bool> condition, int ms = 10000)
         {

@@ -8,18 +8,12 @@ namespace Xamarin.Forms.Platform.Android
 
         public static int ToolbarResource { get; set; }
 
-        Application _application;
-
-        protected void LoadApplication(Application application)
-        {
-            _application = application;
-            Host.Load(application);
-        }
+        protected void LoadApplication(Application application) => Host.Load(application);
 
         // The device's back key goes to the app's pages first: the current page may refuse it, or the Shell pops it.
         public override void OnBackPressed()
         {
-            if (_application?.MainPage?.SendBackButtonPressed() != true)
+            if (Application.Current?.MainPage?.SendBackButtonPressed() != true)
                 base.OnBackPressed();
         }
 
