@@ -169,9 +169,9 @@ namespace SoldaVo
             var result = await DisplayAlert(LanguageResources.txtAppName, LanguageResources.msgExit, LanguageResources.btnYes, LanguageResources.btnNo);
             if (result)
             {
-                // CloseMainWindow on the current process is used to end the app.
+                // The app's process has no main window to close on a phone, so it is ended.
                 var appProcess = System.Diagnostics.Process.GetCurrentProcess();
-                appProcess.CloseMainWindow();
+                appProcess.Kill();
             }
             else
             {

@@ -120,7 +120,7 @@ namespace SoldaVo.Droid
 
         public override void OnAttachedToWindow()
         {
-            base.OnBackPressed();
+            base.OnAttachedToWindow();
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
@@ -145,6 +145,15 @@ namespace SoldaVo.Droid
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            Xamarin.Essentials.Battery.BatteryInfoChanged -= Battery_BatteryInfoChanged;
+            MessagingCenter.Unsubscribe<string, bool>(this, ConfigMB._eventBarcodeReaderOnOff);
+            if (signalRTimer != null)
+            {
+                // A tick still running re-enables the timer, so its handler goes first.
+                signalRTimer.Elapsed -= signalRTimer_ElapsedAsync;
+                signalRTimer.Stop();
+            }
+            _ = signalRServices?.hubConnection?.DisposeAsync();
             disable();
             // Clean up the objects created
             if (PsObject != null)
@@ -343,10 +352,16 @@ namespace SoldaVo.Droid
             {
                 MessagingCenter.Subscribe<string, bool>(this, ConfigMB._eventBarcodeReaderOnOff, (s, isEnable) =>
                 {
-                    if (isEnable)
-                        scanner.Enable();
-                    else
-                        scanner.Disable();
+                    try
+                    {
+                        if (isEnable)
+                            scanner?.Enable();
+                        else
+                            scanner?.Disable();
+                    }
+                    catch (ScannerException)
+                    {
+                    }
                 });
 
                 if (barcodeManager == null)
@@ -439,6 +454,7 @@ namespace SoldaVo.Droid
                     try
                     {
                         scanner.Data -= Scanner_Data;
+                        scanner.Status -= Scanner_Status;
                         // Disable scanner to release internal resources.
                         scanner.Disable();
                     }
@@ -725,6 +741,7 @@ namespace SoldaVo.Droid
                 // próba ponownego połączenia
                 signalRServices.OnReceivedMessage -= SignalRServices_OnReceivedMessage;
                 signalRServices.OnEnteredOrExited -= SignalRServices_OnEnteredOrExited;
+                _ = signalRServices.hubConnection?.DisposeAsync();
                 signalRServices = null;
                 SignalR_RunService();
             }
@@ -868,15 +885,19 @@ namespace SoldaVo.Droid
 
         public void showMessage(string text, ToastLength duration)
         {
-            try
+            // A toast is made on the UI thread; the hub, the timer and the updates call this from others.
+            RunOnUiThread(() =>
             {
-                Toast toast = Toast.MakeText(this.ApplicationContext, text, duration);
-                toast.Show();
-            }
-            catch (System.Exception e)
-            {
-                System.Exception exc = e;
-            }
+                try
+                {
+                    Toast toast = Toast.MakeText(this.ApplicationContext, text, duration);
+                    toast.Show();
+                }
+                catch (System.Exception e)
+                {
+                    System.Exception exc = e;
+                }
+            });
         }
 
         public void CradleUnlock()

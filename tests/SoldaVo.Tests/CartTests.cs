@@ -112,6 +112,22 @@ namespace SoldaVo.Tests
         }
 
         [Fact]
+        public void AScanWhileTheRemoveQuestionIsOpenLeavesTheCodeToRemove()
+        {
+            Scan(Bread, 1);
+            Scan(Water, 2);
+            Assert.True(Host.Tap("btnModeRemove"));
+            Assert.True(Terminal.Until(() => MobileBarcodeScanner.HostWaiting));
+            Host.Run(() => MobileBarcodeScanner.HostPicture(Bread));
+            Assert.True(Terminal.Until(() => Host.Dialog != null));
+            Host.Run(() => Scanner.HostScan(Water));
+            Answer("yes");
+            Answer("OK");
+            Assert.True(Terminal.Until(() => Rows.Count == 1), Host.Show());
+            Assert.Equal(Water, Rows[0].Barcode);
+        }
+
+        [Fact]
         public void RemovingACodeThatIsNotInTheCartSaysSo()
         {
             Scan(Bread, 1);
@@ -124,25 +140,54 @@ namespace SoldaVo.Tests
             Assert.Single(Rows);
         }
 
-        [Fact]
-        public void TheBackKeyOnTheRemovePageEndsRemoveMode()
+        /// <summary>With the camera button off, the remove button opens ScanRemovePage for the scanner's code.</summary>
+        void OnTheRemovePage(System.Action test)
         {
-            Scan(Bread, 1);
             var cameraButton = Parameters.par_CameraButton;
             Parameters.par_CameraButton = false;
             try
             {
                 Assert.True(Host.Tap("btnModeRemove"));
                 Assert.True(Terminal.Until(() => Host.CurrentPage is ScanRemovePage));
-                terminal.Back();
-                Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
-                Host.Run(() => Scanner.HostScan(Bread));
-                Assert.True(Terminal.Until(() => Rows.Count == 2), Host.Show());
+                test();
             }
             finally
             {
                 Parameters.par_CameraButton = cameraButton;
             }
+        }
+
+        [Fact]
+        public void TheBackKeyOnTheRemovePageEndsRemoveMode()
+        {
+            Scan(Bread, 1);
+            OnTheRemovePage(() =>
+            {
+                terminal.Back();
+                Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
+                Host.Run(() => Scanner.HostScan(Bread));
+                Assert.True(Terminal.Until(() => Rows.Count == 2), Host.Show());
+            });
+        }
+
+        [Fact]
+        public void TheRemovePageTakesOnlyTheFirstOfTwoQuickScans()
+        {
+            Scan(Bread, 1);
+            Scan(Water, 2);
+            OnTheRemovePage(() =>
+            {
+                Host.Run(() =>
+                {
+                    Scanner.HostScan(Bread);
+                    Scanner.HostScan(Water);
+                });
+                Answer("yes");
+                Answer("OK");
+                Assert.True(Terminal.Until(() => Rows.Count == 1), Host.Show());
+                Assert.Null(Host.Dialog);
+                Assert.Equal(Water, Rows[0].Barcode);
+            });
         }
 
         [Fact]
@@ -154,6 +199,15 @@ namespace SoldaVo.Tests
             Answer("yes");
             Assert.True(Terminal.Until(() => Rows.Count == 1));
             Assert.Equal(Bread, Rows[0].Barcode);
+        }
+
+        [Fact]
+        public void RemovingTheLastOrAllLinesReturnsTheCartWithoutThem()
+        {
+            for (var row = 0; row < 20; row++)
+                App.Database.SaveDocPositionAsync(new DocPosition { Barcode = Bread, Qty = 1 }).Wait();
+            Assert.Equal(19, App.Database.DeleteLastDocPositionsAsync().Result.Count);
+            Assert.Empty(App.Database.DeleteAllDocPositionsAsync().Result);
         }
 
         [Fact]

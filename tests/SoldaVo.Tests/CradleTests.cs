@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using SoldaVo.Models;
 using SoldaVo.Services;
 using SoldaVo.Views;
@@ -81,31 +84,60 @@ namespace SoldaVo.Tests
             Assert.Equal("????", ConfigMB.UnCradlePinUser);
             Assert.False(ConfigMB.IsAdminMode);
 
-            Power(BatteryPowerSource.Battery);
-            Power(BatteryPowerSource.AC);
-            Assert.True(Terminal.Until(() => Host.CurrentPage is InCradlePage));
-            Assert.True(Host.Type("unlockpinEntry", ConfigMB.UnCradlePinAdmin));
-            Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
-            Assert.True(ConfigMB.IsAdminMode);
+            // The admin PIN is the terminal's own setting in its app_cfg.
+            var appCfg = File.ReadAllText(AppSettings.ConfigFile);
+            try
+            {
+                var cfg = JObject.Parse(appCfg);
+                ((JArray)cfg["DynamicParameters"]).Add(new JObject { ["Name"] = "par_UnCradlePinAdmin", ["Value"] = "5678" });
+                File.WriteAllText(AppSettings.ConfigFile, cfg.ToString());
+                new AppSettings();
+
+                Power(BatteryPowerSource.Battery);
+                Power(BatteryPowerSource.AC);
+                Assert.True(Terminal.Until(() => Host.CurrentPage is InCradlePage));
+                Assert.True(Host.Type("unlockpinEntry", "3214"));
+                Assert.IsType<InCradlePage>(Host.CurrentPage);
+                Assert.True(Host.Type("unlockpinEntry", "5678"));
+                Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
+                Assert.True(ConfigMB.IsAdminMode);
+            }
+            finally
+            {
+                File.WriteAllText(AppSettings.ConfigFile, appCfg);
+                Parameters.par_UnCradlePinAdmin = "3214";
+            }
         }
 
         [Fact]
-        public void SevenTapsOnTheServiceButtonReleaseTheTerminal()
+        public void SevenTapsOnTheServiceButtonAndAnAdminPinReleaseTheTerminal()
         {
-            Power(BatteryPowerSource.AC);
-            Assert.True(Terminal.Until(() => Host.CurrentPage is InCradlePage));
+            void SevenTaps(string pin)
+            {
+                Power(BatteryPowerSource.AC);
+                Assert.True(Terminal.Until(() => Host.CurrentPage is InCradlePage));
+                // Seven quick taps: the status tick every 10 s starts the count again.
+                var service = Descendants(Host.CurrentPage).OfType<ImageButton>().Single();
+                Host.Run(() =>
+                {
+                    for (var tap = 0; tap < 7; tap++)
+                        ((IButtonController)service).SendClicked();
+                });
+                Assert.True(Terminal.Until(() => Host.Dialog != null), Host.Show());
+                Assert.True(Host.Answer(pin));
+            }
+
+            SevenTaps("0000");
+            Assert.IsType<InCradlePage>(Host.CurrentPage);
+            Assert.False(ConfigMB.IsAdminMode);
+            Assert.DoesNotContain("[cradle] unlock", terminal.Output.ToString());
+
+            terminal.Cart();
             ConfigMB.UnCradleStart = null;
             var opened = false;
             EventHandler<ShellNavigatedEventArgs> navigated = (s, e) => opened |= e.Current.Location.ToString().EndsWith("/UnCradlePage");
             Shell.Current.Navigated += navigated;
-            // Seven quick taps: the status tick every 10 s starts the count again.
-            var service = Descendants(Host.CurrentPage).OfType<ImageButton>().Single();
-            Host.Run(() =>
-            {
-                for (var tap = 0; tap < 7; tap++)
-                    ((IButtonController)service).SendClicked();
-            });
-
+            SevenTaps(ConfigMB.UnCradlePinAdmin);
             Shell.Current.Navigated -= navigated;
 
             // The page's own PopAsync, not awaited, races the route and may leave the cart on top.
@@ -120,6 +152,9 @@ namespace SoldaVo.Tests
         {
             Host.Run(() => Scanner.HostScan(ConfigMB.BarcodeAdminCode));
             Assert.True(Terminal.Until(() => Host.CurrentPage is AboutJSPage));
+            // The window attached again is no back key.
+            Host.Run(terminal.Activity.OnAttachedToWindow);
+            Assert.IsType<AboutJSPage>(Host.CurrentPage);
             Assert.True(ConfigMB.IsAdminMode);
             Assert.True(Host.CurrentPage.FindByName<Button>("btnRestartDevice").IsVisible);
 
@@ -129,6 +164,37 @@ namespace SoldaVo.Tests
             terminal.Back();
             Assert.True(Terminal.Until(() => Host.CurrentPage is DocPositionsPage));
             Assert.True(Terminal.Until(() => Host.Show().Contains("Parametry")), Host.Show());
+        }
+
+        [Fact]
+        public void TheAdminsExitEndsTheApp()
+        {
+            // A terminal of its own, played by the host example, offline: its process must end.
+            var folder = Directory.CreateTempSubdirectory("soldavo-exit-").FullName;
+            File.WriteAllText(Path.Combine(folder, "app_cfg"), "{\"DynamicParameters\":[{\"Name\":\"par_JSignalRUrl\",\"Value\":\"http://127.0.0.1:1/hub\"}]}");
+            var example = AppContext.BaseDirectory.Replace(Path.Combine("tests", "SoldaVo.Tests"), "example");
+            using var app = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(example, "SoldaVo.Example.dll")}\" \"{folder}\"")
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
+            });
+            var shown = new System.Text.StringBuilder();
+            app.OutputDataReceived += (s, e) => { lock (shown) shown.AppendLine(e.Data); };
+            try
+            {
+                app.BeginOutputReadLine();
+                Assert.True(Terminal.Until(() => { lock (shown) return shown.ToString().Contains("[page] InCradlePage"); }, 30000));
+                app.StandardInput.WriteLine("type unlockpinEntry " + ConfigMB.UnCradlePinAdmin);
+                app.StandardInput.WriteLine("tap Wyjdź");
+                app.StandardInput.WriteLine("answer yes");
+                app.StandardInput.Flush();
+                Assert.True(app.WaitForExit(30000));
+            }
+            finally
+            {
+                if (!app.HasExited)
+                    app.Kill(true);
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]

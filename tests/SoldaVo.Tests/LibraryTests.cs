@@ -79,6 +79,13 @@ namespace SoldaVo.Tests
             Assert.Equal(("5900001000021", (float?)3, (float?)5), (position.KodKreskowy, position.IloscSpisana, position.IloscZadana));
             Assert.Equal(StatusEnum.DbHeaderDocumentInsertError, db.InsertDocumentsList(new[] { document })[name]);
             Assert.Single(db.GetDocsAll(name));
+
+            // The same name twice in one list: the first keeps its place and the import goes on.
+            var first = new InventoryDocument { Name = name + "-a", DocumentType = "INW" };
+            var next = new InventoryDocument { Name = name + "-b", DocumentType = "INW" };
+            var statuses = db.InsertDocumentsList(new[] { first, first, next });
+            Assert.Equal((StatusEnum.Success, StatusEnum.Success), (statuses[first.Name], statuses[next.Name]));
+            Assert.Equal(3, db.GetDocsAll(name).Count);
         }
     }
 }

@@ -73,8 +73,8 @@ namespace SoldaVo.Database
     {
       // The newest line by ID counts as the last position.
       var poss = _database.Table<DocPosition>().OrderByDescending(x => x.ID).FirstOrDefaultAsync().Result;
-      // The delete is not awaited, so the list read below may still contain the deleted line.
-      _ = DeleteDocPositionAsync(poss);
+      // The delete ends before the list below is read, so the list no longer holds the line.
+      _ = DeleteDocPositionAsync(poss).Result;
       return _database.Table<DocPosition>().OrderByDescending(x => x.ID).ToListAsync();
     }
 
@@ -83,8 +83,8 @@ namespace SoldaVo.Database
       var poss = _database.Table<DocPosition>().OrderByDescending(x => x.ID).ToListAsync().Result;
       foreach (var pos in poss)
       {
-        // The deletes are not awaited, so the list returned below can still show lines.
-        _ = DeleteDocPositionAsync(pos);
+        // Each delete ends before the next, so the list returned below is empty.
+        _ = DeleteDocPositionAsync(pos).Result;
       }
       return _database.Table<DocPosition>().OrderByDescending(x => x.ID).ToListAsync();
     }

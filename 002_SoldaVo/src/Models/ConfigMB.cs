@@ -38,9 +38,12 @@ namespace SoldaVo.Models
     public static bool _signalR_Automatic_SendStatus = false;
 
     public static string UnCradlePinUser = "????";
-    public static string UnCradlePinAdmin = "3214";
-    public static string UnCradlePinAdminWithoutUncradle = "3215";
-    public static string UnCradlePinService = "3214";
+    /// <summary>
+    /// The admin and service PINs are settings (Parameters), so each terminal's app_cfg sets its own.
+    /// </summary>
+    public static string UnCradlePinAdmin => Parameters.par_UnCradlePinAdmin;
+    public static string UnCradlePinAdminWithoutUncradle => Parameters.par_UnCradlePinAdminWithoutUncradle;
+    public static string UnCradlePinService => Parameters.par_UnCradlePinService;
     public static string BarcodeAdminCode = "SoldaVoAdminCode";
     /// <summary>
     /// Null until set; being nullable lets it mean "not started".

@@ -27,5 +27,10 @@ namespace SoldaVo.Models
     /// Kept as a string, not a number, so it must be parsed wherever it is used as a count.
     /// </summary>
     public static string par_QtyBarcodeInOneQR = "80";
+
+    /* PIN */
+    public static string par_UnCradlePinAdmin = "3214";
+    public static string par_UnCradlePinAdminWithoutUncradle = "3215";
+    public static string par_UnCradlePinService = "3214";
   }
 }

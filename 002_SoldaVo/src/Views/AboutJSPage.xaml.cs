@@ -120,8 +120,9 @@ namespace SoldaVo.Views
             }
 
             // Re-reads the file afterwards, so the label reflects what was actually written, not
-            // what was requested.
+            // what was requested, and adds the error of a failed write.
             EHS_Status();
+            ehs_Status.Text += log == string.Empty ? "" : " " + log;
         }
 
         void btnEHS_KioskModeOn_Clicked(System.Object sender, System.EventArgs e)
@@ -144,6 +145,7 @@ namespace SoldaVo.Views
             }
 
             EHS_Status();
+            ehs_Status.Text += log == string.Empty ? "" : " " + log;
         }
 
         void btnRestartDevice_Clicked(System.Object sender, System.EventArgs e)

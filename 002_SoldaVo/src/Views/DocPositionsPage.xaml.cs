@@ -85,6 +85,9 @@ namespace SoldaVo.Views
 						RefreshDeviceIdInfo();
 					});
 				});
+			// These two stay while the page is hidden, so each appearance replaces its earlier ones.
+			MessagingCenter.Unsubscribe<object, CultureChangedMessage>(this, string.Empty);
+			MessagingCenter.Unsubscribe<BatterySimpleService>(this, ConfigMB._eventPowerChange);
 			MessagingCenter.Subscribe<object, CultureChangedMessage>(this, string.Empty, OnCultureChanged);
 			MessagingCenter.Subscribe<BatterySimpleService>(this, ConfigMB._eventPowerChange, (label) =>
 			{
@@ -476,11 +479,13 @@ namespace SoldaVo.Views
 		{
 			if (!(String.IsNullOrWhiteSpace(barcodeEntry) || String.IsNullOrWhiteSpace(qtyEntry)))
 			{
-				var deleteItem = await App.Database.DocPositionEnabledToRemoveAsyncByCode(barcodeEntry);
+				// A scan while an alert is open clears barcodeEntry, so the code is kept here.
+				string barcode = barcodeEntry;
+				var deleteItem = await App.Database.DocPositionEnabledToRemoveAsyncByCode(barcode);
 				if (deleteItem == null)
 				{
 					DisplayAlertShow();
-					await DisplayAlert(LanguageResources.txtAppName, string.Format(LanguageResources.txtScanNoFind, barcodeEntry), "OK");
+					await DisplayAlert(LanguageResources.txtAppName, string.Format(LanguageResources.txtScanNoFind, barcode), "OK");
 					DisplayAlertClose();
 				}
 				else
@@ -490,11 +495,11 @@ namespace SoldaVo.Views
 					DisplayAlertClose();
 					if ((replace))
 					{
-						var recordsDeleted = await App.Database.DeleteOrUpdateDocPositionsAsyncByCode(barcodeEntry);
+						var recordsDeleted = await App.Database.DeleteOrUpdateDocPositionsAsyncByCode(barcode);
 						if (recordsDeleted > 0)
 						{
 							DisplayAlertShow();
-							await DisplayAlert(LanguageResources.txtAppName, string.Format(LanguageResources.txtScanRemoveItemSuccess, barcodeEntry), "OK");
+							await DisplayAlert(LanguageResources.txtAppName, string.Format(LanguageResources.txtScanRemoveItemSuccess, barcode), "OK");
 							DisplayAlertClose();
 							barcodeEntry = qtyEntry = string.Empty;
 							await RefreshPage();
@@ -502,7 +507,7 @@ namespace SoldaVo.Views
 						else
 						{
 							DisplayAlertShow();
-							await DisplayAlert(LanguageResources.txtAppName, string.Format(LanguageResources.txtScanNoFind, barcodeEntry), "OK");
+							await DisplayAlert(LanguageResources.txtAppName, string.Format(LanguageResources.txtScanNoFind, barcode), "OK");
 							DisplayAlertClose();
 						}
 					}

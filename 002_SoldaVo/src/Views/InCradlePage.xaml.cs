@@ -41,8 +41,8 @@ namespace SoldaVo.Views
                      {
                          string scanedBarcode = label.Replace(Environment.NewLine, "");
                          OnDataWedgeRead(scanedBarcode);
+                         ConfigMB._scanBusy = false;
                      });
-                    ConfigMB._scanBusy = false;
                 }
             });
 
@@ -204,19 +204,29 @@ namespace SoldaVo.Views
             }
         }
 
-        // unsubscribe the barcode read event so the barcode value is read on the current page
+        // unsubscribe the events so the barcode value is read on the current page and a page left
+        // behind keeps no handler
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
             MessagingCenter.Unsubscribe<string>(this, ConfigMB._eventBarcodeRead);
-
+            MessagingCenter.Unsubscribe<string>(this, ConfigMB._eventSignalRStatus);
+            MessagingCenter.Unsubscribe<object, CultureChangedMessage>(this, string.Empty);
+            MessagingCenter.Unsubscribe<BatterySimpleService>(this, ConfigMB._eventPowerChange);
         }
 
-        void ServiceImageButton_Clicked(System.Object sender, System.EventArgs e)
+        // seven taps ask for the service or admin PIN before the terminal is released
+        async void ServiceImageButton_Clicked(System.Object sender, System.EventArgs e)
         {
             clickedCount++;
             if (clickedCount == 7)
             {
+                string pin = await DisplayPromptAsync(LanguageResources.txtAppName, "PIN", LanguageResources.btnOK, LanguageResources.btnCancel, "PIN", 6, Keyboard.Numeric);
+                if (pin != ConfigMB.UnCradlePinService + DateTime.Now.ToString("mm") && pin != ConfigMB.UnCradlePinAdmin)
+                {
+                    unlockpinEntryMessage.Text = LanguageResources.msgIncorrectPin;
+                    return;
+                }
                 App.Current.MainPage.Navigation.PopAsync();
                 ConfigMB.IsAdminMode = true;
                 Shell.Current.GoToAsync("UnCradlePage");

@@ -43,7 +43,9 @@ namespace SoldaVo.Views
             MessagingCenter.Send<string, bool> ("", ConfigMB._eventBarcodeReaderOnOff, false);
 
             // The label always resets to position 1 here, so returning to the page shows the first
-            // code whatever was selected before.
+            // code whatever was selected before, and the first button is the red one again.
+            foreach (Button button in buttonQRs)
+                button.BackgroundColor = button == buttonQRs[0] ? Color.Red : MyBlue;
             labelMessage.Text = string.Format("{0} ( 1 / {1} )",
                                              LanguageResources.msgQRCodeLabelInfo,
                                              _codes.Length);

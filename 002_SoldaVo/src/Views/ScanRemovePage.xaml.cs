@@ -30,9 +30,9 @@ namespace SoldaVo.Views
                         readBarcode = label.Replace(System.Environment.NewLine, "");
                         Application.Current.MainPage.Navigation.PopAsync();
                         OnBarcodeResults.Invoke(this, readBarcode);
+                        // Cleared once the scan is handled, so a scan arriving before then is dropped.
+                        ConfigMB._scanBusy = false;
                     });
-
-                    ConfigMB._scanBusy = false;
                 }
             });
         }

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.App: the Activity lifecycle as the host calls it, the
+// Stand-in for Mono.Android's Android.App: the Activity lifecycle as the host calls it, its UI thread (the main loop), the
 // application context, and AlertDialog, which prints itself and waits for the host's answer.
 using System;
 using System.Collections.Generic;
@@ -38,6 +38,16 @@ namespace Android.App
         public virtual void OnBackPressed() { }
 
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
+
+        // On the UI thread (the one pumping the main loop) the action runs at once, from any other it is queued there.
+        public void RunOnUiThread(Action action)
+        {
+            var mainLoop = Xamarin.Forms.Platform.Android.MainLoop.Instance;
+            if (Environment.CurrentManagedThreadId == mainLoop.ThreadId)
+                action();
+            else
+                mainLoop.Post(_ => action(), null);
+        }
     }
 
     public class Application : Context

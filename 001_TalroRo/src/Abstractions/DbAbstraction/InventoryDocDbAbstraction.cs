@@ -17,7 +17,7 @@ namespace TalroRo.Abstractions.DbAbstraction
         /// <summary>
         /// This name must equal the column name in DocumentTable for queries that use it.
         /// </summary>
-        public static String DocIloscZad = "DokIloscZad";
+        public static String DocIloscZad = "DocIloscZad";
         public static String DocDoEksportu = "DocDoEksportu";
 
         // Document Position Table

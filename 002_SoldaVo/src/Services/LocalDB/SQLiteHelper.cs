@@ -955,6 +955,7 @@ namespace SoldaVo.Services.LocalDB
                     settings.Add(key, value);
                 }
             }
+            cursor?.Close();
 
             return settings;
         }
@@ -979,10 +980,11 @@ namespace SoldaVo.Services.LocalDB
                 {
                     var headerStatus = InsertDocumentHeader(document);
 
-                    // If error has occured continue to next document.
+                    // If error has occured continue to next document. A second document with the
+                    // name of one already in the list keeps that one's status.
                     if (headerStatus == -1L)
                     {
-                        retDictionary.Add(document.Name, StatusEnum.DbHeaderDocumentInsertError);
+                        retDictionary.TryAdd(document.Name, StatusEnum.DbHeaderDocumentInsertError);
                         continue;
                     }
 
