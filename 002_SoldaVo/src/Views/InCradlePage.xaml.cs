@@ -139,14 +139,20 @@ namespace SoldaVo.Views
             unlockpinEntry.Focus();
         }
 
+        // the service PIN with the current minute, or the admin PIN
+        private static bool IsServiceOrAdminPin(string tekst)
+        {
+            string adminTekst = ConfigMB.UnCradlePinService + DateTime.Now.ToString("mm");
+            return tekst == adminTekst || tekst == ConfigMB.UnCradlePinAdmin;
+        }
+
         // validates the enterd unlock pin
         private bool UnlockPinValidation()
         {
             bool b = false;
 
             string tekst = unlockpinEntry.Text;
-            string adminTekst = ConfigMB.UnCradlePinService + DateTime.Now.ToString("mm");
-            if (tekst != ConfigMB.UnCradlePinUser && tekst != adminTekst && tekst != ConfigMB.UnCradlePinAdmin)
+            if (tekst != ConfigMB.UnCradlePinUser && !IsServiceOrAdminPin(tekst))
             {
                 return b;
             }
@@ -222,7 +228,7 @@ namespace SoldaVo.Views
             if (clickedCount == 7)
             {
                 string pin = await DisplayPromptAsync(LanguageResources.txtAppName, "PIN", LanguageResources.btnOK, LanguageResources.btnCancel, "PIN", 6, Keyboard.Numeric);
-                if (pin != ConfigMB.UnCradlePinService + DateTime.Now.ToString("mm") && pin != ConfigMB.UnCradlePinAdmin)
+                if (!IsServiceOrAdminPin(pin))
                 {
                     unlockpinEntryMessage.Text = LanguageResources.msgIncorrectPin;
                     return;
