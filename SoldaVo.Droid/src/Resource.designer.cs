@@ -31,7 +31,7 @@ namespace SoldaVo.Droid {
 			public static int Tabbar = 2130837504;
 			
 			// aapt resource value: 0x7F020001
-			public static int Tollbar = 2130837505;
+			public static int Toolbar = 2130837505;
 			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
