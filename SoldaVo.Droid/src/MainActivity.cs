@@ -101,7 +101,7 @@ namespace SoldaVo.Droid
             LoadApplication(new App());
 
             MainActivityInstance = this;
-            ConfigMB._content = this;
+            ConfigMB._context = this;
             HideStatusBar();
 
             _ = PermissionRequirement();
@@ -496,11 +496,11 @@ namespace SoldaVo.Droid
 
         private void DeviceIdSet()
         {
-            string devideId = Android.Provider.Settings.Secure.GetString(
+            string deviceId = Android.Provider.Settings.Secure.GetString(
                 Android.App.Application.Context.ContentResolver,
                 Android.Provider.Settings.Secure.AndroidId);
 
-            DeviceStatusService.DeviceId = devideId;
+            DeviceStatusService.DeviceId = deviceId;
             try
             {
                 SQLiteHelper sQLiteHelper = new SQLiteHelper(this);

@@ -10,7 +10,7 @@ namespace SoldaVo.Models
     public static int SystemAPI_Customer_Id;
     public static string SystemAPI_Customer_Phone;
     public static int SystemAPI_Device_Id;
-    public static Android.Content.Context _content;
+    public static Android.Content.Context _context;
 
     public static bool IsAdminMode { get; set; }
 

@@ -89,10 +89,10 @@ namespace SoldaVo.Views
 			MessagingCenter.Unsubscribe<object, CultureChangedMessage>(this, string.Empty);
 			MessagingCenter.Unsubscribe<BatterySimpleService>(this, ConfigMB._eventPowerChange);
 			MessagingCenter.Subscribe<object, CultureChangedMessage>(this, string.Empty, OnCultureChanged);
-			MessagingCenter.Subscribe<BatterySimpleService>(this, ConfigMB._eventPowerChange, (label) =>
+			MessagingCenter.Subscribe<BatterySimpleService>(this, ConfigMB._eventPowerChange, (battery) =>
 			{
-				var tmpState = label.PowerSource;
-				Device.BeginInvokeOnMainThread(() => { LabPowerStatus.Text = $"{tmpState} {label.ChargeLevel * 100}%"; });
+				var tmpState = battery.PowerSource;
+				Device.BeginInvokeOnMainThread(() => { LabPowerStatus.Text = $"{tmpState} {battery.ChargeLevel * 100}%"; });
 				// Putting the device on AC or USB power ends the customer session and shows the
 				// cradle page, pushed only if that page is not already in the stack.
 				if (tmpState == BatteryPowerSource.AC || tmpState == BatteryPowerSource.Usb)
@@ -178,7 +178,7 @@ namespace SoldaVo.Views
 		}
 		private IList<DataStructures.Table_ReadCodeInfoSimple> GetProduct(string barcode)
 		{
-			Services.LocalDB.SQLiteHelper sql = new Services.LocalDB.SQLiteHelper(ConfigMB._content);
+			Services.LocalDB.SQLiteHelper sql = new Services.LocalDB.SQLiteHelper(ConfigMB._context);
 			var product = sql.GetReadCodeInfoSimple(barcode, 0, "");
 			sql.Close();
 			return product;
@@ -188,7 +188,7 @@ namespace SoldaVo.Views
 			IWeighterCodeContent result;
 			try
 			{
-				Services.LocalDB.SQLiteHelper sql = new Services.LocalDB.SQLiteHelper(ConfigMB._content);
+				Services.LocalDB.SQLiteHelper sql = new Services.LocalDB.SQLiteHelper(ConfigMB._context);
 			    // Each line of the stored format text is one weight-barcode layout for the
 			    // decoder. Any lookup or decoding exception is treated as "not a weight code".
 			    result = (new CodeDecoder(sql.GetWeightBarcodeFormats().Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).ToList())).DecodeEAN13(barcode);

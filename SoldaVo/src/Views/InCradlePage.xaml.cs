@@ -58,13 +58,13 @@ namespace SoldaVo.Views
 
             MessagingCenter.Subscribe<object, CultureChangedMessage>(this, string.Empty, OnCultureChanged);
 
-            MessagingCenter.Subscribe<BatterySimpleService>(this, ConfigMB._eventPowerChange, label =>
+            MessagingCenter.Subscribe<BatterySimpleService>(this, ConfigMB._eventPowerChange, battery =>
             {
-                var powerSourceTmp = label.PowerSource;
+                var powerSourceTmp = battery.PowerSource;
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    LabPowerStatus.Text = $"{powerSourceTmp} {label.ChargeLevel * 100}%";
+                    LabPowerStatus.Text = $"{powerSourceTmp} {battery.ChargeLevel * 100}%";
                 });
 
             });

@@ -248,19 +248,18 @@ namespace SoldaVo.Services.LocalDB
         /// Returns the first column of the first row as text, or "?" when the query gives no rows.
         /// The statement is run as passed in.
         /// </summary>
-        public string GetSQLiteUniversal(string tmp_sql)
+        public string GetSQLiteUniversal(string sql)
         {
-            string count = "?";
+            string value = "?";
             SQLiteDatabase db = this.ReadableDatabase;
-            string sql = tmp_sql;
             ICursor cursor = db.RawQuery(sql, null);
             if (cursor != null)
             {
                 if (cursor.MoveToFirst())
-                { count = cursor.GetString(0); }
+                { value = cursor.GetString(0); }
                 cursor.Close();
             }
-            return count;
+            return value;
         }
 
         /// <summary>
@@ -354,7 +353,7 @@ namespace SoldaVo.Services.LocalDB
             string tmp_naz = "";
             // Par06_last_docposition ends up holding the row index of the last scanned code in
             // this list, or 0 when that code is absent.
-            string tmp_param = Parametry.Par06_last_kod;
+            string tmp_last_kod = Parametry.Par06_last_kod;
             int kolor = 0;
             int ilosc_pozycji = -1;
             // 0-szarybialy, 1-zielony, 2-zolty, 3-czerwony
@@ -362,7 +361,7 @@ namespace SoldaVo.Services.LocalDB
             while (cursor.MoveToNext())
             {
                 ilosc_pozycji++;
-                if (cursor.GetString(2) == tmp_param) { new_last_kod_position = ilosc_pozycji; }
+                if (cursor.GetString(2) == tmp_last_kod) { new_last_kod_position = ilosc_pozycji; }
                 if (cursor.IsNull(3)) 
                 { tmp_naz = "? Brak towaru w bazie."; }
                 else { tmp_naz = cursor.GetString(3); }
@@ -500,29 +499,29 @@ namespace SoldaVo.Services.LocalDB
             int kolor = 0;
             List<DataStructures.Table_ReadCodeInfo> all = new List<DataStructures.Table_ReadCodeInfo>();
             string tmp_naz = "";
-            string tmp_param = "";
-            string tmp_param2 = "";
-            string tmp_param3 = "";
-            string tmp_param4 = "";
-            string tmp_param5 = "";
-            string tmp_param6 = "";
-            string tmp_param7 = "";
-            float? tmp_paramf = null;
-            float? tmp_paramf2 = null;
-            float? tmp_paramf3 = null;
+            string tmp_kod = "";
+            string tmp_indeks = "";
+            string tmp_ilosc_spisana = "";
+            string tmp_ilosc_zadana = "";
+            string tmp_ilosc_spisana_grupa = "";
+            string tmp_cena_za_jednostke = "";
+            string tmp_jednostka = "";
+            float? tmp_cena_pc = null;
+            float? tmp_cena_pc2 = null;
+            float? tmp_ilosc_pc = null;
             while (cursor.MoveToNext())
             {
-                if (cursor.IsNull(0)) { tmp_param = szukany_kod; }
-                else { tmp_param = cursor.GetString(0); }
-                if (cursor.IsNull(1) && tmp_param != "")
+                if (cursor.IsNull(0)) { tmp_kod = szukany_kod; }
+                else { tmp_kod = cursor.GetString(0); }
+                if (cursor.IsNull(1) && tmp_kod != "")
                 { tmp_naz = "? Brak towaru w bazie."; }
                 else { tmp_naz = cursor.GetString(1); }
 
-                if (!cursor.IsNull(5)) { tmp_param2 = cursor.GetString(5); }
-                if (!cursor.IsNull(6)) { tmp_param3 = cursor.GetFloat(6).ToString(); }
+                if (!cursor.IsNull(5)) { tmp_indeks = cursor.GetString(5); }
+                if (!cursor.IsNull(6)) { tmp_ilosc_spisana = cursor.GetFloat(6).ToString(); }
                 // Colour is set only when both quantities exist: 1 equal, 2 more expected than
                 // counted, 3 more counted than expected.
-                if (!cursor.IsNull(7)) { tmp_param4 = cursor.GetFloat(7).ToString();
+                if (!cursor.IsNull(7)) { tmp_ilosc_zadana = cursor.GetFloat(7).ToString();
                     if (!cursor.IsNull(6))
                     {
                         if (cursor.GetFloat(6) == cursor.GetFloat(7)) { kolor = 1; }
@@ -532,26 +531,26 @@ namespace SoldaVo.Services.LocalDB
                     else { kolor = 0; }
                 }
                 else { kolor = 0;  }
-                if (!cursor.IsNull(8)) { tmp_param5 = cursor.GetFloat(8).ToString(); }
-                if (!cursor.IsNull(2)) { tmp_paramf = cursor.GetFloat(2); }
-                if (!cursor.IsNull(3)) { tmp_paramf2 = cursor.GetFloat(3); }
-                if (!cursor.IsNull(4)) { tmp_paramf3 = cursor.GetFloat(4); }
-                if (!cursor.IsNull(9)) { tmp_param6 = cursor.GetString(9); }
-                if (!cursor.IsNull(10)) { tmp_param7 = cursor.GetString(10); }
+                if (!cursor.IsNull(8)) { tmp_ilosc_spisana_grupa = cursor.GetFloat(8).ToString(); }
+                if (!cursor.IsNull(2)) { tmp_cena_pc = cursor.GetFloat(2); }
+                if (!cursor.IsNull(3)) { tmp_cena_pc2 = cursor.GetFloat(3); }
+                if (!cursor.IsNull(4)) { tmp_ilosc_pc = cursor.GetFloat(4); }
+                if (!cursor.IsNull(9)) { tmp_cena_za_jednostke = cursor.GetString(9); }
+                if (!cursor.IsNull(10)) { tmp_jednostka = cursor.GetString(10); }
 
                 all.Add(new Table_ReadCodeInfo()
                 {
-                    KodKreskowy = tmp_param,
+                    KodKreskowy = tmp_kod,
                     Nazwa = tmp_naz,
-                    CenaPC = tmp_paramf,
-                    CenaPC2 = tmp_paramf2,
-                    IloscPC = tmp_paramf3,
-                    Indeks = tmp_param2,
-                    CenaZaJednostke = tmp_param6,
-                    Jednostka = tmp_param7,
-                    IloscSpisana = tmp_param3,
-                    IloscZadana = tmp_param4,
-                    IloscSpisanaGrupa = tmp_param5,
+                    CenaPC = tmp_cena_pc,
+                    CenaPC2 = tmp_cena_pc2,
+                    IloscPC = tmp_ilosc_pc,
+                    Indeks = tmp_indeks,
+                    CenaZaJednostke = tmp_cena_za_jednostke,
+                    Jednostka = tmp_jednostka,
+                    IloscSpisana = tmp_ilosc_spisana,
+                    IloscZadana = tmp_ilosc_zadana,
+                    IloscSpisanaGrupa = tmp_ilosc_spisana_grupa,
                     Komunikat = komunikat,
                     Kolor = kolor
                 });
@@ -726,15 +725,15 @@ namespace SoldaVo.Services.LocalDB
             string retval = "";
             if (parametry == null)
             { return retval; }
-            string zmiana_tytyp;
+            string zmiana_typu;
             string zmiana_id;
             SQLiteDatabase db = this.WritableDatabase;
-            zmiana_tytyp = parametry.DocType ?? "";
+            zmiana_typu = parametry.DocType ?? "";
             zmiana_id = parametry.DocId.ToString();
             string sql = "Update DocTable1 Set DocTyp = ? Where DocId = " + zmiana_id;
             try
             {
-                db.ExecSQL(sql, new Java.Lang.Object[] { zmiana_tytyp });
+                db.ExecSQL(sql, new Java.Lang.Object[] { zmiana_typu });
             }
             catch
             {
@@ -747,16 +746,16 @@ namespace SoldaVo.Services.LocalDB
             string retval = "";
             if (parametry == null)
             { return retval; }
-            string zmiana_tytyp;
+            string zmiana_eksportu;
             string zmiana_id;
             SQLiteDatabase db = this.WritableDatabase;
 
             // Stored as 1 or 0, which is what GetDocsAll tests with GetInt(3).
-            if (parametry.DocDoEksportu==true) { zmiana_tytyp = "1"; }
-            else { zmiana_tytyp = "0"; }
+            if (parametry.DocDoEksportu==true) { zmiana_eksportu = "1"; }
+            else { zmiana_eksportu = "0"; }
 
             zmiana_id = parametry.DocId.ToString();
-            string sql = "Update DocTable1 Set DocDoEksportu = " + zmiana_tytyp + " Where DocId = " + zmiana_id;
+            string sql = "Update DocTable1 Set DocDoEksportu = " + zmiana_eksportu + " Where DocId = " + zmiana_id;
             try
             {
                 db.ExecSQL(sql);
