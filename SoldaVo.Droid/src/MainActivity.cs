@@ -132,8 +132,7 @@ namespace SoldaVo.Droid
         async Task PermissionRequirement()
         {
             var storageStatus = await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
-            var IpermissionStatus = storageStatus;
-            if (IpermissionStatus != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
+            if (storageStatus != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
             {
                 if (await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Plugin.Permissions.Abstractions.Permission.Storage))
                 {
@@ -412,8 +411,6 @@ namespace SoldaVo.Droid
 
         private void Scanner_Status(object sender, Scanner.StatusEventArgs e)
         {
-            StatusData statusData = e.P0;
-
             StatusData.ScannerStates state = e.P0.State;
 
             if (state == StatusData.ScannerStates.Idle)
@@ -893,9 +890,8 @@ namespace SoldaVo.Droid
                     Toast toast = Toast.MakeText(this.ApplicationContext, text, duration);
                     toast.Show();
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
-                    System.Exception exc = e;
                 }
             });
         }

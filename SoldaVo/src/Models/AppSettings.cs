@@ -41,7 +41,7 @@ namespace SoldaVo.Models
 
       try
       {
-        string message = JSonHelpers.MessageSerialize(this as object);
+        string message = JSonHelpers.MessageSerialize(this);
         File.WriteAllText(ConfigFile, message);
       }
       catch (Exception e)

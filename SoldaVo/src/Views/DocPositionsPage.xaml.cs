@@ -71,8 +71,7 @@ namespace SoldaVo.Views
 					ConfigMB._scanBusy = true;
 					Device.BeginInvokeOnMainThread(() =>
 					{
-						var temp = label.Replace(Environment.NewLine, "");
-						OnDataWedgeRead(temp);
+						OnDataWedgeRead(label.Replace(Environment.NewLine, ""));
 					});
 					ConfigMB._scanBusy = false;
 				}
@@ -493,7 +492,7 @@ namespace SoldaVo.Views
 					DisplayAlertShow();
 					bool replace = await DisplayAlert(LanguageResources.txtAppName, string.Format(LanguageResources.txtScanRemoveQty, deleteItem.Barcode, deleteItem.Name), LanguageResources.btnYes, LanguageResources.btnNo);
 					DisplayAlertClose();
-					if ((replace))
+					if (replace)
 					{
 						var recordsDeleted = await App.Database.DeleteOrUpdateDocPositionsAsyncByCode(barcode);
 						if (recordsDeleted > 0)
@@ -577,14 +576,13 @@ namespace SoldaVo.Views
 								}
 								else
 								{
-									var codeItem = (code, 1);
-									codes.Add(codeItem);
+									codes.Add((code, 1));
 								}
 							}
 						}
 						foreach (var code in codes)
 						{
-							barcodeEntry = code.Item1.ToString();
+							barcodeEntry = code.Item1;
 							qtyEntry = $"{code.Item2}";
 							// DocPositionAdd is async void and reads the shared barcodeEntry and
 							// qtyEntry fields. Each call reads them before its first await, which
@@ -717,14 +715,13 @@ namespace SoldaVo.Views
 								}
 								else
 								{
-									var codeItem = (code, 1);
-									codes.Add(codeItem);
+									codes.Add((code, 1));
 								}
 							}
 						}
 						foreach (var code in codes)
 						{
-							barcodeEntry = code.Item1.ToString();
+							barcodeEntry = code.Item1;
 							qtyEntry = $"{code.Item2}";
 							DocPositionAdd();
 						}
@@ -851,7 +848,7 @@ namespace SoldaVo.Views
 			{
 				// Each unit becomes its own CRLF-terminated barcode line. A non-weighed Qty of 3
 				// gives three lines, and a weighed position gives one line.
-				var tmpItem = $"{item.Barcode}{(char)13}{(char)10}";
+				var tmpItem = $"{item.Barcode}\r\n";
 				if (!item.IsWeight)
 				{
 					for (int i = 0; i < item.Qty; i++)
@@ -952,7 +949,7 @@ namespace SoldaVo.Views
 		async void listView_ItemTapped(object sender, ItemTappedEventArgs e)
 		{
 			RemoveModeCancel();
-			var item = ((DocPosition)e.Item);
+			var item = (DocPosition)e.Item;
 			if (!item.IsWeight)
 			{
 				MessagingCenter.Send("", ConfigMB._eventBarcodeReaderOnOff, false);

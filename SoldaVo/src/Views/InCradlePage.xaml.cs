@@ -39,8 +39,7 @@ namespace SoldaVo.Views
                     
                     Device.BeginInvokeOnMainThread(() =>
                      {
-                         string scanedBarcode = label.Replace(Environment.NewLine, "");
-                         OnDataWedgeRead(scanedBarcode);
+                         OnDataWedgeRead(label.Replace(Environment.NewLine, ""));
                          ConfigMB._scanBusy = false;
                      });
                 }
